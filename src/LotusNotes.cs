@@ -146,7 +146,7 @@ namespace RenneNix {
                 notesSession = new NotesSession();
 
                 //получаем пароль
-                notesSession.Initialize("NOTES_PASSWORD_PLACEHOLDER");
+                notesSession.Initialize(this.passwordNotes);
 
                 //Получить доступ к базе
                 db = null;

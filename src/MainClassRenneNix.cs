@@ -106,7 +106,7 @@ namespace RenneNix
             try
             {
                 CryptoFile cryptoFile = new CryptoFile();
-                fstatus = cryptoFile.DecryptFileMemory(NCPIgenerator.NameFileProtect, "<protect-file-key>", ref PtrStrMEM);
+                fstatus = cryptoFile.DecryptFileMemory(NCPIgenerator.NameFileProtect, NCPIgenerator.KeyFileProtect, ref PtrStrMEM);
             }
             catch (Exception ex)
             {
@@ -739,7 +739,7 @@ namespace RenneNix
                 string localnetwork = objstr_ln.Get();
                 TrasformString objstr_cl = new TrasformString(pointerStrCountlicense); //сохраняем массив символов в строку
                 string countlicense = objstr_cl.Get();
-                ret = generator.CreateMEM(serialnumber, registrationcode, activationcode, localnetwork, countlicense, countactivations);
+                ret = generator.CreateMEM(serialnumber, activationcode, registrationcode, localnetwork, countlicense, countactivations);
             }
             catch
             {
