@@ -83,7 +83,7 @@ namespace RenneNix {
         /// <param name="encrypt">true - шифровать, false - расшифровать</param>
         /// <returns>Успешность</returns>
         public bool CryptEncryptFileMemory(ref IntPtr ptr, bool encrypt) {
-            if (File.Exists(NameFileProtect) && IsPlainFile() != encrypt) {
+            if (File.Exists(NameFileProtect) && IsPlain(File.ReadAllText(NameFileProtect)) != encrypt) {
                 ErrorsWrite(MethodBase.GetCurrentMethod().Name, GetMessage(encrypt ? 2020 : 2022));
                 return false;
             }
@@ -95,10 +95,10 @@ namespace RenneNix {
         }
 
         /// <summary>
-        /// Файл защиты не зашифрован
+        /// Содержимое файла защиты не зашифровано
         /// </summary>
-        private static bool IsPlainFile() {
-            return File.ReadAllText(NameFileProtect).TrimStart('\uFEFF').StartsWith("<?xml");
+        private static bool IsPlain(string text) {
+            return text.TrimStart('\uFEFF').StartsWith("<?xml");
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace RenneNix {
         private keys ReadKeys() {
             if (!File.Exists(NameFileProtect)) { return null; }
             string text = File.ReadAllText(NameFileProtect);
-            if (!IsPlainFile()) {
+            if (!IsPlain(text)) {
                 IntPtr ptr = IntPtr.Zero;
                 if (!new CryptoFile().DecryptFileMemory(NameFileProtect, KeyFileProtect, ref ptr)) {
                     throw new InvalidDataException(GetMessage(2015));
