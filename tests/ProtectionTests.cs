@@ -46,6 +46,14 @@ public class ProtectionTests {
         Assert.Equal("2EE6-F6C5", Str(MainClassRenneNix.HardNumber()));
         Assert.Equal("ST500DM002-1BD142 2EE6-F6C5", Str(MainClassRenneNix.HardNumberFull()));
         Assert.Equal("4C4C4544-0036-3510-8034-B4C04F4A3532", Str(MainClassRenneNix.Computer_UUID()));
+        string machine = Path.Combine(Folder, "Machine.xml");
+        File.Move(machine, machine + ".off");
+        try {
+            Assert.Equal("??", Str(MainClassRenneNix.MotherNumber()));
+            Assert.Equal("??", Str(MainClassRenneNix.NCPIregcode()));
+        } finally {
+            File.Move(machine + ".off", machine);
+        }
     }
 
     [Fact]

@@ -62,7 +62,6 @@ namespace Domino {
                 .Select(m => new KeyValuePair<string, string>(m.Groups[1].Value, Regex.Replace(m.Groups[2].Value, @"\\(.)", "$1"))).ToList();
             var docs = xml.Root.Elements("document").Select(e => new NotesDocument(this, e))
                 .Where(d => terms.All(t => d.Text(t.Key) == t.Value));
-            if (maxDocs > 0) { docs = docs.Take(maxDocs); }
             return new NotesDocumentCollection(docs.ToList());
         }
     }
