@@ -209,9 +209,8 @@ namespace RenneNix {
 
                         //Копирование данных комплекта в карточку мониторинга
                         doc.CopyAllItems(monitoringDocument, true);
-                        if (monitoringDocument.Save(true, false, false)) {
-                            monitoringDocument.Remove(true);
-                        }
+                        monitoringDocument.ReplaceItemValue("Form", "Карточка мониторинга");
+                        monitoringDocument.Save(true, false, false);
                         monitoringDocument = null;
                         //Замена на другой код
                         doc.ReplaceItemValue("ModelKlutch", "soft");

@@ -4,6 +4,7 @@ namespace RenneNix {
     using System.Linq;
     using System.Net;
     using System.Net.NetworkInformation;
+    using System.Net.Sockets;
     using System.Reflection;
     using System.Runtime.InteropServices;
     using System.Security.Cryptography;
@@ -66,7 +67,13 @@ namespace RenneNix {
         /// <returns>1 - ответ получен, 0 - нет ответа</returns>
         public static int PingInternet() {
             string host = new Uri(new ConfigWebService(false).urlWebService).Host;
-            return new Ping().Send(host, 3000).Status == IPStatus.Success ? 1 : 0;
+            try {
+                return new Ping().Send(host, 3000).Status == IPStatus.Success ? 1 : 0;
+            } catch (PingException) {
+                return 0;
+            } catch (SocketException) {
+                return 0;
+            }
         }
 
         /// <summary>

@@ -80,6 +80,8 @@ public class LotusTests : IDisposable {
         Assert.Equal("ACTIVATIONCODE:" + newAct + ";COUNTLICENSE:5", answer);
         Assert.Equal(newSerial, Kit("NomKlutch"));
         Assert.Equal(newAct, Kit("KodAktiv"));
+        Assert.Contains(XDocument.Load(BaseFile).Root.Elements("document"), d => d.Elements("item").Any(i => i.Value == "Карточка мониторинга")
+            && d.Elements("item").Any(i => (string)i.Attribute("name") == "KodAktiv" && i.Value == act));
         Assert.Equal("2", Str(MainClassRenneNix.NCPIactivationSNReg(Ptr(newSerial), Ptr("GET_COUNTACTIVATIONS"), 0)));
     }
 }

@@ -39,5 +39,13 @@ public class WebServiceTests {
         } finally {
             service.Kill();
         }
+        string config = Path.Combine(folder, "ConfigWebService.xml");
+        string text = File.ReadAllText(config);
+        File.WriteAllText(config, text.Replace(address.Host, "no-such-host.invalid"));
+        try {
+            Assert.Equal(0, MainClassRenneNix.PingInternet(IntPtr.Zero));
+        } finally {
+            File.WriteAllText(config, text);
+        }
     }
 }
