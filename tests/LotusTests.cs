@@ -7,7 +7,7 @@ using Xunit;
 using static ProtectionTests;
 
 /// <summary>
-/// Задания 11 и 12: база клиентов Lotus Notes (заглушка Domino, файл baseNotes из настроек)
+/// База клиентов Lotus Notes (заглушка Domino, файл baseNotes из настроек)
 /// </summary>
 public class LotusTests : IDisposable {
     const string Serial = "5000000009";

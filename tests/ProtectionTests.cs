@@ -5,7 +5,7 @@ using RenneNix;
 using Xunit;
 
 /// <summary>
-/// Задания 1-10 и 14 через вызовы MainClassRenneNix, как их делает защищаемая программа
+/// Файл защиты и коды через вызовы MainClassRenneNix, как их делает защищаемая программа
 /// </summary>
 public class ProtectionTests {
     static readonly string Folder = Path.GetDirectoryName(typeof(MainClassRenneNix).Assembly.Location);

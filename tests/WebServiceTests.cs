@@ -8,7 +8,7 @@ using Xunit;
 using static ProtectionTests;
 
 /// <summary>
-/// Задание 13: веб-сервис активации (заглушка ActivationService по адресу из настроек) и ping его хоста
+/// Веб-сервис активации (заглушка ActivationService по адресу из настроек) и ping его хоста
 /// </summary>
 public class WebServiceTests {
     [Fact]
