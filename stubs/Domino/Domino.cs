@@ -147,11 +147,5 @@ namespace Domino {
             db.Write();
             return true;
         }
-
-        public bool Remove(bool force) {
-            if (element.Parent != null) { element.Remove(); }
-            db.Write();
-            return true;
-        }
     }
 }
