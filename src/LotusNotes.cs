@@ -94,7 +94,6 @@ namespace RenneNix {
                 }
 
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
-                DateTime localeData = DateTime.Now;
 
                 var formats = new string[] { 
                     "dd.MM.yyyy H:mm:ss", "dd.MM.yyyy HH:mm:ss", "dd.MM.yyyy HH:mm", "dd.MM.yyyy",
@@ -161,8 +160,7 @@ namespace RenneNix {
                     return -3;
                 }
 
-                string sql = string.Empty;
-                sql = "Form = \"Комплект\"" + " & NomKlutch = \"" + EscapeFormulaText(sn) + "\"" + " & ModelKlutch = \"soft\"";
+                string sql = "Form = \"Комплект\"" + " & NomKlutch = \"" + EscapeFormulaText(sn) + "\"" + " & ModelKlutch = \"soft\"";
                 NotesDocumentCollection result = db.Search(sql, null, 0);
                 NotesDocument doc = result.GetFirstDocument();
                 DateTime dateLocale = DateTime.Now;
@@ -185,13 +183,10 @@ namespace RenneNix {
 
                     if (ActivationCode.Contains("NEW_SN")) {
                         //замена ключа защиты
-                        string new_sn = string.Empty;
-                        string regcode = string.Empty;
-                        string regcode_new = string.Empty;
                         string[] array = ActivationCode.Split(';');
-                        new_sn = array[0].Replace("NEW_SN:", "").Trim();
-                        regcode = array[1].Replace("REGCODE:", "").Trim();
-                        regcode_new = array[2].Replace("REGCODE_NEW:", "").Trim();
+                        string new_sn = array[0].Replace("NEW_SN:", "").Trim();
+                        string regcode = array[1].Replace("REGCODE:", "").Trim();
+                        string regcode_new = array[2].Replace("REGCODE_NEW:", "").Trim();
 
                         string actCodeNew = generator.NCPIactivationSNReg(sn, regcode, 0);
                         ActivationCode = generator.NCPIactivationSNReg(new_sn, regcode_new, 0);
@@ -228,13 +223,13 @@ namespace RenneNix {
                         if (doc.Save(true, false, false)) {
                             //"NomKlutch" Серийный номер ключа защит
                             string shortNameAbon = string.Empty;
-                            string KodReklama = string.Empty;
+                            string KodKlient = string.Empty;
                             string versionSoft = string.Empty;
                             try {
                                 shortNameAbon = ((object[])doc.GetItemValue("ShotName"))[0].ToString();
                             } catch {  }
                             try {
-                                KodReklama = ((object[])doc.GetItemValue("KodKlient"))[0].ToString();
+                                KodKlient = ((object[])doc.GetItemValue("KodKlient"))[0].ToString();
                             } catch {  }
                             try {
                                 versionSoft = ((object[])doc.GetItemValue("ModelKlutch"))[0].ToString();
@@ -246,7 +241,7 @@ namespace RenneNix {
                             {
                                 monitoringDocumentNew.ReplaceItemValue("Form", "Карточка мониторинга");
                                 monitoringDocumentNew.ReplaceItemValue("ShotName", shortNameAbon);
-                                monitoringDocumentNew.ReplaceItemValue("KodKlient", KodReklama);
+                                monitoringDocumentNew.ReplaceItemValue("KodKlient", KodKlient);
                                 monitoringDocumentNew.ReplaceItemValue("NomKlutch", new_sn);
                                 monitoringDocumentNew.ReplaceItemValue("Sense", "Замена ключа защиты: " + versionSoft);
                                 monitoringDocumentNew.ReplaceItemValue("Mon", "да");

@@ -91,8 +91,7 @@ namespace RenneNix
         [global::System.Reflection.Obfuscation(Feature = "DllExport")]
         public static IntPtr GetNameFileProtect()
         {
-            IntPtr ptr = Marshal.StringToHGlobalUni(NCPIgenerator.NameFileProtect);
-            return ptr;
+            return Marshal.StringToHGlobalUni(NCPIgenerator.NameFileProtect);
         }
         /// <summary>
         /// Уточнение расшифровки файла защиты встроенным ключом и сохранением результата в память
@@ -420,8 +419,7 @@ namespace RenneNix
                         activationcode = Error.ToString().Trim();
                     }
 
-                    string countlicense = String.Empty;
-                    countlicense = countlicense = lotusdata.ReadBaseLotus_GetVarPostBYSerial(old_serial, out statuscon); //получить количество лицензий по серийному     
+                    string countlicense = lotusdata.ReadBaseLotus_GetVarPostBYSerial(old_serial, out statuscon); //получить количество лицензий по серийному     
                     activationcode = "ACTIVATIONCODE:" + activationcode + ";COUNTLICENSE:" + countlicense;
                 }
                 //если на входе регистрационный код = GET_COUNTACTIVATIONS - получить количество активаций
