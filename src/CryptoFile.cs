@@ -29,11 +29,11 @@ namespace RenneNix {
                 FileStream fsInput = new FileStream(FileMEM, FileMode.Open, FileAccess.ReadWrite);
                 MemoryStream fsOutput = new MemoryStream();
 
-                DESCryptoServiceProvider csShmifer = new DESCryptoServiceProvider();
-                csShmifer.Key = ASCIIEncoding.ASCII.GetBytes(sKey);
-                csShmifer.IV = ASCIIEncoding.ASCII.GetBytes(sKey);
+                DESCryptoServiceProvider cspDES = new DESCryptoServiceProvider();
+                cspDES.Key = ASCIIEncoding.ASCII.GetBytes(sKey);
+                cspDES.IV = ASCIIEncoding.ASCII.GetBytes(sKey);
 
-                ICryptoTransform encryptor = csShmifer.CreateEncryptor();
+                ICryptoTransform encryptor = cspDES.CreateEncryptor();
 
                 CryptoStream csEncryptor = new CryptoStream(fsOutput, encryptor, CryptoStreamMode.Write);
 
@@ -73,12 +73,12 @@ namespace RenneNix {
                     return false;
                 }
 
-                DESCryptoServiceProvider cspShmi = new DESCryptoServiceProvider();
-                cspShmi.Key = ASCIIEncoding.ASCII.GetBytes(sKey);
-                cspShmi.IV = ASCIIEncoding.ASCII.GetBytes(sKey);
+                DESCryptoServiceProvider cspDES = new DESCryptoServiceProvider();
+                cspDES.Key = ASCIIEncoding.ASCII.GetBytes(sKey);
+                cspDES.IV = ASCIIEncoding.ASCII.GetBytes(sKey);
 
                 FileStream fsInputEnc = new FileStream(FileMEM, FileMode.Open, FileAccess.Read);
-                ICryptoTransform decryptor = cspShmi.CreateDecryptor();
+                ICryptoTransform decryptor = cspDES.CreateDecryptor();
                 CryptoStream csDecryptor = new CryptoStream(fsInputEnc, decryptor, CryptoStreamMode.Read);
                 string result = new StreamReader(csDecryptor).ReadToEnd();
 
