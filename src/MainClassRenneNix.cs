@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Management;
 using System.Reflection;
-using RenneNix;
 using System.Linq;
 using System.Xml.Serialization;
 using System.Xml.XPath;
